@@ -35,7 +35,7 @@ namespace KNmGnomiBD
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver values and replays the last
         /// ProgramLogin input. A login result of 1 is a failure and ends the retry with the
-        /// server's error text. If ProgramLogin was never called, g_data_in is null and the
+        /// login's error text. If ProgramLogin was never called, g_data_in is null and the
         /// replayed login has no connection data.
         /// </summary>
         private void InicializaServer()
@@ -86,13 +86,13 @@ namespace KNmGnomiBD
                 object rptTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return rptTemp == null ? DBNull.Value : rptTemp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exp)
             {
                 // TimeoutException does not derive from CommunicationException, so it needs its
-                // own retry branch.
+                // own branch. The server may already have applied the delta, so it is not sent
+                // again: the session is rebuilt and the timeout is reported.
                 InicializaServer();
-                object rptTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return rptTemp == null ? DBNull.Value : rptTemp;
+                throw new System.Runtime.InteropServices.COMException(exp.GetType().FullName + Message);
             }
             catch (Exception exp)
             {
@@ -339,17 +339,17 @@ namespace KNmGnomiBD
             }
             catch (CommunicationException exp)
             {
-                // On connection loss or timeout this returns 0 with the exception message in
-                // p_txtError and 0 in p_data_out; it does not throw.
+                // On connection loss or timeout this returns 1, a failed login, with the exception
+                // message in p_txtError and 0 in p_data_out; it does not throw.
                 p_data_out = 0;
                 p_txtError = exp.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exp)
             {
                 p_data_out = 0;
                 p_txtError = exp.Message;
-                return 0;
+                return 1;
 
             }
             catch (Exception exp)
@@ -576,14 +576,12 @@ namespace KNmGnomiBD
                 return iRes;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException exp)
             {
+                // The server may already have run the statement, so it is not sent again: the
+                // session is rebuilt and the timeout is reported.
                 InicializaServer();
-                object[] Dts = (object[])pDataIN;
-                object[] pDatosOUT;
-                int iRes = com.EjecutarSQL(Dts, out pDatosOUT, out pStError);
-                pDataOUT = pDatosOUT;
-                return iRes;
+                throw new System.Runtime.InteropServices.COMException(exp.GetType().FullName + "  " + Message);
 
             }
             catch (Exception exp)
@@ -595,13 +593,17 @@ namespace KNmGnomiBD
         #endregion
 
         /// <summary>
-        /// Replaces the channel without closing the previous one. The values are stored first so
+        /// Aborts the previous channel, if any, and replaces it. The values are stored first so
         /// that later reconnects reuse them.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<KNmGnomiBD.ServiceReference.IKNmGnomiWCF>(valueA, valueB).Channel;
         }
 

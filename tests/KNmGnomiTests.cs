@@ -94,6 +94,9 @@ namespace KNmGnomiBD.Tests
             Assert.Equal(new object[] { "01", "SELECT ?", 7 }, dataOut);
             Assert.Equal(1, client.EjecutarSQL(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Sentencia vacía", error);
+            // A statement answered after the timeout is reported, not sent again.
+            AppServerService.ReplyLate = true;
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "UPDATE t", 1 }, out dataOut, out error));
         }
 
         [Fact]
@@ -123,6 +126,10 @@ namespace KNmGnomiBD.Tests
             Assert.Equal(1, count);
             Assert.Equal("", parameters);
             Assert.Equal(new object[] { "lote", 1 }, owner);
+            // The server stores the delta but answers after the timeout: it is not applied again.
+            AppServerService.ReplyLate = true;
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Updates", "fila", 0, out count, ref owner));
+            Assert.Equal(2, ((object[])appServer.AS_GetRecords("Updates", -1, out count, 0, null, ref parameters, ref owner)).Length);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using KactusDiscovery;
 using KNmGnomiBD.ServiceReference;
 
@@ -25,6 +26,11 @@ namespace AppServer
         /// The exits that ActualizarSalidas recorded, as "user code".
         /// </summary>
         public static readonly List<string> Exits = new List<string>();
+        /// <summary>
+        /// When set, the next EjecutarSQL or AS_ApplyUpdates does its work and then answers only
+        /// after the client's one-minute timeout.
+        /// </summary>
+        public static bool ReplyLate;
 
         private object user;
         private object company;
@@ -49,6 +55,15 @@ namespace AppServer
                 new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmGnomiWCF").Contract);
             host.Open();
             return host;
+        }
+
+        private static void AnswerLate()
+        {
+            if (ReplyLate)
+            {
+                ReplyLate = false;
+                Thread.Sleep(TimeSpan.FromSeconds(70));
+            }
         }
 
         private static Provider Find(string name)
@@ -110,6 +125,7 @@ namespace AppServer
             }
             pDataOUT = new object[] { company }.Concat(pDataIN).ToArray();
             pStError = "";
+            AnswerLate();
             return 0;
         }
 
@@ -139,6 +155,7 @@ namespace AppServer
             {
                 FindOrAdd(ProviderName).Packets.Add(Delta);
             }
+            AnswerLate();
             ErrorCount = 0;
             return null;
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -326,9 +325,8 @@ namespace KNmGnomiBD
                 g_data_in = p_data_in;
                 // p_data_in must be an object[]. A failed cast is rethrown as a COMException
                 // carrying only the message.
-                object[] ConexionIN = (object[])p_data_in;
                 object[] ConexionOut;
-                int Result = com.ProgramLogin(ConexionIN, out ConexionOut, out p_txtError);
+                int Result = com.ProgramLogin((object[])p_data_in, out ConexionOut, out p_txtError);
                 p_data_out = ConexionOut;
                 return Result;
             }
@@ -464,9 +462,8 @@ namespace KNmGnomiBD
             {
                 // The cast is inside the try block, so a non-array argument is rethrown as a
                 // COMException that includes the type name.
-                object[] arrPrograma = (object[])pArrPrograma;
                 object[] pDatosOUT;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDatosOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDatosOUT);
                 pDataOUT = pDatosOUT;
             }
             catch (FaultException exp)
@@ -493,9 +490,7 @@ namespace KNmGnomiBD
         {
             try
             {
-                object[] Datos3 = (object[])pDataIN;
-                int iRMTs = com.GenerarRMT(Datos3);
-                return iRMTs;
+                return com.GenerarRMT((object[])pDataIN);
 
             }
             catch (FaultException exp)
@@ -525,8 +520,7 @@ namespace KNmGnomiBD
         {
             try
             {
-                object[] Datos3 = (object[])pDataIN;
-                com.AsignaEmpresa(Datos3);
+                com.AsignaEmpresa((object[])pDataIN);
             }
 
             catch (FaultException exp)
@@ -554,9 +548,8 @@ namespace KNmGnomiBD
         {
             try
             {
-                object[] Dts = (object[])pDataIN;
                 object[] pDatosOUT;
-                int iRes = com.EjecutarSQL(Dts, out pDatosOUT, out pStError);
+                int iRes = com.EjecutarSQL((object[])pDataIN, out pDatosOUT, out pStError);
                 pDataOUT = pDatosOUT;
                 return iRes;
             }
@@ -569,9 +562,8 @@ namespace KNmGnomiBD
                 // Reconnects once and re-executes the SQL. If the first attempt reached the server
                 // before the connection dropped, the statement may run twice.
                 InicializaServer();
-                object[] Dts = (object[])pDataIN;
                 object[] pDatosOUT;
-                int iRes = com.EjecutarSQL(Dts, out pDatosOUT, out pStError);
+                int iRes = com.EjecutarSQL((object[])pDataIN, out pDatosOUT, out pStError);
                 pDataOUT = pDatosOUT;
                 return iRes;
 

@@ -39,7 +39,7 @@ namespace KNmGnomiBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_servidor, g_puerto);
             // ProgramLogin overwrites g_data_in with the same value, so replaying it keeps the
             // stored login unchanged.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -58,8 +58,8 @@ namespace KNmGnomiBD
         /// <summary>
         /// Endpoint arguments remembered for InicializaServer.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         #region IAppServer
 
@@ -588,15 +588,15 @@ namespace KNmGnomiBD
         /// Aborts the previous channel, if any, and replaces it. The values are stored first so
         /// that later reconnects reuse them.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_servidor = servidor;
+            this.g_puerto = puerto;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<KNmGnomiBD.ServiceReference.IKNmGnomiWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmGnomiBD.ServiceReference.IKNmGnomiWCF>(servidor, puerto).Channel;
         }
 
 

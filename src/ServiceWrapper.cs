@@ -8,15 +8,16 @@ using System.Xml;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel to the service contract T at net.tcp://host:port/T, over a net.tcp binding
-    /// without security (the contract requires sessions, which net.tcp gives).
+    /// Opens a channel to the service contract T at net.tcp://servidor:puerto/T (host and port),
+    /// over a net.tcp binding without security (the contract requires sessions, which net.tcp
+    /// gives).
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
             KnownTypesSerializerBehavior.ApplyTo(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
